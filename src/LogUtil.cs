@@ -124,14 +124,18 @@ namespace Torvator
 		public static void ExitThread()
         {
 			flag = false;
-			// Wakes the worker if it is waiting so it re-checks the flag and leaves its loop.
+			// Wakes the worker if it is waiting, so it writes what is still queued and leaves its loop.
 			aEvent.Set();
 		}
 
 		private static void WriteMsg()
 		{
-			while (flag)
+			// The flag is read before each pass, so the pass that starts after ExitThread still writes
+			// the lines queued before it, and the thread then ends without waiting again.
+			Boolean running = true;
+			while (running)
 			{
+				running = flag;
 				if (enableLog2File)
 				{
 					// Loggers signal the event only while this is true, so it is cleared during a
@@ -168,12 +172,18 @@ namespace Torvator
 					writer.Flush();
 					writer.Close();
 					autoResetEventFlag = true;
-					aEvent.WaitOne();
+					if (running)
+					{
+						aEvent.WaitOne();
+					}
 				}
 				else
 				{ 
 					autoResetEventFlag = true;
-					aEvent.WaitOne();
+					if (running)
+					{
+						aEvent.WaitOne();
+					}
 				}
 
             }
