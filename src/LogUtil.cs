@@ -17,7 +17,7 @@ namespace Torvator
 		private static Thread writeThread;
 		private static readonly Queue<String> msgQueue;
 		private static readonly String filePath;
-		private static Boolean autoResetEventFlag = false;
+		private static Boolean autoResetEventFlag = true;
 		private static AutoResetEvent aEvent = new AutoResetEvent(false);
 		private static Boolean flag = true;
 
@@ -141,38 +141,61 @@ namespace Torvator
 					// Loggers signal the event only while this is true, so it is cleared during a
 					// write pass and set again just before waiting.
 					autoResetEventFlag = false;
-					if (!Directory.Exists(filePath))
+					StreamWriter writer = null;
+					// An IO error, such as a full disk or a locked file, ends the pass and is printed;
+					// the lines still queued wait for the next pass.
+					Boolean failed = false;
+					try
 					{
-						Directory.CreateDirectory(filePath);
-					}
-					String fileName = filePath + DateTime.Now.ToString("yyyy-MM-dd") + "-unity.log";
-					StreamWriter writer = new StreamWriter(fileName, true);
-
-					while (msgQueue.Count > 0)
-					{
-						Monitor.Enter(msgQueue);
-						String msg = msgQueue.Dequeue();
-						Monitor.Exit(msgQueue);
-						writer.WriteLine(msg);
-
-						// Past the limit, the file is copied to a backup, truncated by reopening
-						// without append, then reopened for appending.
-						if (GetFileSize(fileName) > MAXSIZE)
+						try
 						{
-							writer.Flush();
-							writer.Close();
-							CopyToBak(fileName);
-							writer = new StreamWriter(fileName, false);
-							writer.Write("");
-							writer.Flush();
-							writer.Close();
+							if (!Directory.Exists(filePath))
+							{
+								Directory.CreateDirectory(filePath);
+							}
+							String fileName = filePath + DateTime.Now.ToString("yyyy-MM-dd") + "-unity.log";
 							writer = new StreamWriter(fileName, true);
+
+							while (msgQueue.Count > 0)
+							{
+								Monitor.Enter(msgQueue);
+								String msg = msgQueue.Dequeue();
+								Monitor.Exit(msgQueue);
+								writer.WriteLine(msg);
+
+								// Past the limit, the file is copied to a backup, truncated by reopening
+								// without append, then reopened for appending.
+								if (GetFileSize(fileName) > MAXSIZE)
+								{
+									writer.Flush();
+									writer.Close();
+									CopyToBak(fileName);
+									writer = new StreamWriter(fileName, false);
+									writer.Write("");
+									writer.Flush();
+									writer.Close();
+									writer = new StreamWriter(fileName, true);
+								}
+							}
+							writer.Flush();
+							writer.Close();
+						}
+						finally
+						{
+							// Closes the file after an error too; a write that failed fails again here.
+							writer?.Close();
 						}
 					}
-					writer.Flush();
-					writer.Close();
+					catch (IOException e)
+					{
+						failed = true;
+						PrintLog(e.Message);
+					}
 					autoResetEventFlag = true;
-					if (running)
+					// A line queued after the loop found the queue empty but before the flag was set did
+					// not signal, so the queue is read again once the flag is set.
+					Thread.MemoryBarrier();
+					if (running && (failed || msgQueue.Count == 0))
 					{
 						aEvent.WaitOne();
 					}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -103,6 +104,29 @@ public class LogUtilTests
 
 			LogUtil.LogInfo("Tag", "first");
 			WaitFor(() => File.Exists(log) && File.ReadAllText(log).Contains("I/Tag: first"));
+
+			// Each line is logged a little after the writer takes the one before, often as it ends its pass.
+			Queue<String> queue = (Queue<String>)typeof(LogUtil).GetField("msgQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			for (int i = 0; i < 10000; i++)
+			{
+				System.Diagnostics.Stopwatch taken = System.Diagnostics.Stopwatch.StartNew();
+				while (queue.Count > 0 && taken.ElapsedMilliseconds < 5000) { }
+				Assert.Empty(queue);
+				Thread.SpinWait(i % 100);
+				LogUtil.LogInfo("Tag", "line " + i);
+			}
+			WaitFor(() => File.ReadAllText(log).Contains("I/Tag: line 9999"));
+
+			// While another program holds the file, the writer reports it, and its line is written later.
+			StringWriter printed = new StringWriter();
+			Console.SetOut(printed);
+			using (File.Open(log, FileMode.Open, FileAccess.Read, FileShare.None))
+			{
+				LogUtil.LogInfo("Tag", "held");
+				WaitFor(() => { lock (Console.Out) return printed.ToString().Contains(log); });
+			}
+			LogUtil.LogInfo("Tag", "released");
+			WaitFor(() => File.ReadAllText(log).Contains("I/Tag: held"));
 
 			LogUtil.LogInfo("Tag", big);
 			WaitFor(() => File.Exists(log + ".1.BAK") && new FileInfo(log).Length == 0);
