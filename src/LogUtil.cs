@@ -19,7 +19,7 @@ namespace Torvator
 		private static readonly String filePath;
 		private static Boolean autoResetEventFlag = true;
 		private static AutoResetEvent aEvent = new AutoResetEvent(false);
-		private static Boolean flag = true;
+		private static Boolean keepRunning = true;
 
 		private static Boolean enableLog2File = false;
 		private static Boolean enableLog = true;
@@ -123,19 +123,19 @@ namespace Torvator
 
 		public static void ExitThread()
         {
-			flag = false;
+			keepRunning = false;
 			// Wakes the worker if it is waiting, so it writes what is still queued and leaves its loop.
 			aEvent.Set();
 		}
 
 		private static void WriteMsg()
 		{
-			// The flag is read before each pass, so the pass that starts after ExitThread still writes
+			// keepRunning is read before each pass, so the pass that starts after ExitThread still writes
 			// the lines queued before it, and the thread then ends without waiting again.
 			Boolean running = true;
 			while (running)
 			{
-				running = flag;
+				running = keepRunning;
 				if (enableLog2File)
 				{
 					// Loggers signal the event only while this is true, so it is cleared during a
