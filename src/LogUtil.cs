@@ -263,8 +263,8 @@ namespace Torvator
 			{
 				// Drops the last five characters and then the final path segment, and appends
 				// "/Documents".
-				String tmp = Application.dataPath; String tmp2 = tmp.Substring(0, tmp.Length - 5);
-				path = tmp2.Substring(0, tmp2.LastIndexOf('/')) + "/Documents";
+				String dataPath = Application.dataPath; String appPath = dataPath.Substring(0, dataPath.Length - 5);
+				path = appPath.Substring(0, appPath.LastIndexOf('/')) + "/Documents";
 			}
 			else
 			{
