@@ -9,7 +9,7 @@ namespace Torvator
 	public class LogUtil
 	{
 		private static String logFormat = "{0} {1}/{2}: {3}";
-		private static String dateFormat = "yyyy-MM-dd HH:mm:sss";
+		private static String dateFormat = "yyyy-MM-dd HH:mm:ss";
 		/// <summary>
 		/// Compared against GetFileSize, which is in KB, so 5 * 1024 KB is 5 MB.
 		/// </summary>
